@@ -84,6 +84,15 @@ public class GiftManager : MonoBehaviour {
 	
 	IEnumerator _SendQueryForGift( string requestCode ) {
 	
+		// the placeholder secret key is refused by AES-128, so the query and the answer go as plain text
+		WWW www = new WWW( urlToGiftDB + "?table=" + giftTable + "&code=" + Uri.EscapeDataString( requestCode ) );
+		yield return www;
+		
+		if ( ( www.error != null ) || string.IsNullOrEmpty( www.text ) ) {
+			OnGiftFailed( requestCode, false );
+		} else {
+			ExtractGiftInfo( www.text.Trim(), requestCode );
+		}
 		yield return 0;
 	}
 	

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class M3BackTile : MonoBehaviour
+{
+	public enum BackTileType
+	{
+		STONE,
+		WOOD,
+		MARBLE,
+		CRYSTAL
+	};
+}
