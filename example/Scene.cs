@@ -114,6 +114,7 @@ public static class Scene
 		Button(menu.goMainButtons, "ButtonSupport", menuObject, "ShowMoreGames");
 		Button(menu.goMainButtons, "ButtonQuitGame", menuObject, "QuitGame");
 		menu.goContinueButton = Button(sceneRoot, "goContinueButton", menuObject, "ContinueGame");
+		menu.goStoreManager = storeObject;
 		menu.goStoreBigButton = Button(sceneRoot, "goStoreBigButton", storeObject, "StoreButtonPressed");
 		menu.goNewGameBigButton = Button(sceneRoot, "goNewGameBigButton", menuObject, "NewGameBigButtonPressed");
 		menu.goSubMenuSign = Animated(sceneRoot, "goSubMenuSign");

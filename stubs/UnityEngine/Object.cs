@@ -56,12 +56,21 @@ namespace UnityEngine
 			}
 		}
 
+		// all the flags first, then Awake/OnEnable, as Unity does
 		public void SetActiveRecursively(bool state)
 		{
-			active = state;
-			foreach (var t in transform.children.ToArray())
+			var all = new List<GameObject>();
+			Collect(all);
+			all.ForEach(g => g.on = state);
+			all.ForEach(g => { if (g.on == state) g.active = state; });
+		}
+
+		void Collect(List<GameObject> all)
+		{
+			all.Add(this);
+			foreach (var t in transform.children)
 			{
-				t.gameObject.SetActiveRecursively(state);
+				t.gameObject.Collect(all);
 			}
 		}
 

@@ -251,7 +251,7 @@ public class MainMenuManager : MonoBehaviour {
 		
 		musicSource.Stop();
 		musicSource.clip = musicMainMenu;
-		if(PlayerPrefs.HasKey("muiscVolume"))
+		if(PlayerPrefs.HasKey("musicVolume"))
 		{
 			musicSource.volume = PlayerPrefsX.GetFloat("musicVolume", 1.0f, false);
 		}
