@@ -1284,7 +1284,7 @@ public class StoreManager : MonoBehaviour
 				// If not active, deactivate first
 				if( activePet >= 0 )				
 				{					
-					ItemSlots[activePet].GetComponent<StoreSlotHelper>().AssignActive( true, false );
+					ItemSlots[activePet - 1].GetComponent<StoreSlotHelper>().AssignActive( true, false );
 				}
 				
 				SetItemActiveStatus(item, !active);
