@@ -394,6 +394,7 @@ public class MainMenuManager : MonoBehaviour {
 	
 	void PressRules()
 	{
+		ResetDone();
 		GameObject.Find("ButtonRules").SendMessage("SendClick",SendMessageOptions.DontRequireReceiver);
 		
 		GameObject.Find("ButtonBack").transform.localPosition = new Vector3(222.0205f, -317.0f, 0.0f);
