@@ -24,12 +24,21 @@ public class Game : IDisposable
 	{
 		MainMenuManager.isDone = false;
 		StoryLevelItem.SetNextLevel(0);
+		Static(typeof(MapScreen), "currentPage").SetValue(null, 0);
+		Static(typeof(M3GoldKeeper), "GoldEarned").SetValue(null, null);
+		Static(typeof(M3CrystalKeeper), "CrystalEarned").SetValue(null, null);
+		Static(typeof(M3Customer), "ItemDelivered").SetValue(null, null);
 		AndroidJavaObject.billingPaysForTests = false;
 		Engine.output = output.Add;
 		Scene.Build();
 		Engine.Load();
 		Engine.Frame();
 		Play("wait 1");
+	}
+	
+	static System.Reflection.FieldInfo Static(Type type, string name)
+	{
+		return type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
 	}
 	
 	public void Restart()

@@ -304,6 +304,7 @@ public class MainMenuManager : MonoBehaviour {
 
 			if(!match3.GetComponent<M3QuestTracker>().SkipQuest())
 			{
+				ResetDone();
 				GameOverMoreCrystalsPressed();
 				flurryEvent.Add("Successful", "No");
 			}
@@ -787,6 +788,7 @@ public class MainMenuManager : MonoBehaviour {
 			
 			if(!match3.GetComponent<M3QuestTracker>().SkipQuest())
 			{
+				ResetDone();
 				GameOverMoreCrystalsPressed();
 				flurryEvent.Add("Successful", "No");
 			}
@@ -1246,9 +1248,9 @@ public class MainMenuManager : MonoBehaviour {
 		if(bStoryMode)
 		{
 			goStoryMapScreen.GetComponent<MapScreen>().SetActive(true);
-			RemapNextRetryForMapscreen();
 			
 			goStoryMapScreen.GetComponent<MapScreen>().SetPage(StoryLevelItem.selectedLevel / 12);
+			RemapNextRetryForMapscreen();
 		}
 		else
 		{
