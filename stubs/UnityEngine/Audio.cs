@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (not Unity's code): sounds (printed, not heard) and a simple rigid body.
-using System.Collections.Generic;
 using System.Globalization;
 
 namespace UnityEngine
@@ -13,7 +12,6 @@ namespace UnityEngine
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool isPlaying;
-		public List<string> played = new List<string>();
 
 		public void Play()
 		{
@@ -26,7 +24,6 @@ namespace UnityEngine
 
 		void Say(AudioClip c, float v)
 		{
-			played.Add(c?.name);
 			Engine.output("sound: " + c?.name + " " + v.ToString("0.##", CultureInfo.InvariantCulture));
 		}
 	}

@@ -39,7 +39,6 @@ namespace UnityEngine
 		public static Vector3 one => new Vector3(1f, 1f, 1f);
 		public static Vector3 right => new Vector3(1f, 0f, 0f);
 		public static Vector3 left => new Vector3(-1f, 0f, 0f);
-		public static Vector3 up => new Vector3(0f, 1f, 0f);
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
 		public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -68,8 +67,6 @@ namespace UnityEngine
 		}
 
 		public static Color white => new Color(1f, 1f, 1f);
-		public static Color black => new Color(0f, 0f, 0f);
-		public static Color clear => new Color(0f, 0f, 0f, 0f);
 	}
 
 	public struct Rect
@@ -86,8 +83,6 @@ namespace UnityEngine
 
 		public float xMin => x;
 		public float yMin => y;
-		public float xMax => x + width;
-		public float yMax => y + height;
 	}
 
 	public struct Matrix4x4
