@@ -4,8 +4,6 @@ using Xunit;
 
 public class StoryTests
 {
-	// statics as a new process has them, which Game.Start leaves from the test before: the map's page and
-	// the handlers that the last game's StoryRequirementsInGame left on the board's events
 	static void Open(Game game, params string[] lines)
 	{
 		game.Play(new[] { "click ButtonNewGame", "click yesButton", "wait 1" }.Concat(lines).ToArray());
