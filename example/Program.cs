@@ -52,13 +52,18 @@ public class Program
 			Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
 			break;
 		case "show":
+			if(rest.Length > 0)
+			{
+				GameObject root = Find(rest);
+				if(root != null)
+					Show(root.transform);
+				break;
+			}
 			foreach(GameObject go in Engine.objects)
 			{
-				if(go.transform.parent == null && rest.Length == 0)
+				if(go.transform.parent == null)
 					Show(go.transform);
 			}
-			if(rest.Length > 0 && Find(rest) != null)
-				Show(Find(rest).transform);
 			break;
 		case "":
 			break;
