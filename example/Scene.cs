@@ -151,7 +151,7 @@ public static class Scene
 		help.imageSequence = System.Array.ConvertAll(pages, page => "help_" + page);
 		help.textSequence = System.Array.ConvertAll(pages, page => "HELP_" + page.ToUpper());
 		Sprite(help.gameObject, "Heading", string.Empty);
-		Label(help.gameObject, "BodyText");
+		Label(help.gameObject, "BodyText", Language.Get(help.textSequence[0]));
 		Sprite(help.gameObject, "Screenshot", string.Empty);
 		Button(help.gameObject, "ButtonNextPage", help.gameObject, "AdvanceHelp");
 		Button(help.gameObject, "ButtonOK", help.gameObject, "OnOK");

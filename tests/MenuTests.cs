@@ -54,6 +54,7 @@ public class MenuTests
 		
 		game.Play("click ButtonHelp", "wait 1");
 		Assert.NotNull(Game.Object("goRules"));
+		Assert.Equal(Language.Get("HELP_HOWTOPLAY"), Game.Text("HelpDialog/BodyText"));
 	}
 	
 	[Fact]
