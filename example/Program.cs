@@ -38,9 +38,15 @@ public class Program
 				Find(args[0])?.SendMessage(args[1]);
 			break;
 		case "slide":
+			float value;
+			if(args.Length < 2 || !float.TryParse(args[1], NumberStyles.Float, CultureInfo.InvariantCulture, out value))
+			{
+				Engine.output("error: slide needs a slider and a number: " + line);
+				break;
+			}
 			GameObject slider = Find(args[0]);
 			if(slider != null)
-				slider.GetComponent<UISlider>().sliderValue = float.Parse(args[1], CultureInfo.InvariantCulture);
+				slider.GetComponent<UISlider>().sliderValue = value;
 			break;
 		case "type":
 			Engine.Type(rest);
@@ -49,7 +55,11 @@ public class Program
 			Engine.PressKey(KeyCode.Escape);
 			break;
 		case "wait":
-			Engine.Run(float.Parse(rest, CultureInfo.InvariantCulture));
+			float seconds;
+			if(float.TryParse(rest, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+				Engine.Run(seconds);
+			else
+				Engine.output("error: wait needs a number of seconds: " + line);
 			break;
 		case "show":
 			if(rest.Length > 0)

@@ -2,15 +2,17 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
 
 public class GiftTests : IDisposable
 {
 	string codes = Path.Combine(Path.GetTempPath(), "witch-codes-" + Guid.NewGuid() + ".txt");
-	HttpListener server;
+	string certificate = Path.Combine(Path.GetTempPath(), "witch-gifts-" + Guid.NewGuid() + ".pem");
+	WebApplication server;
 	
-	// the gift server stand-in on a free loopback port, with the game's gift host mapped to it
+	// the gift server stand-in on a free loopback port, with the game's gift host mapped to it and its certificate trusted
 	public GiftTests()
 	{
 		// the empty code would give gold if a code cleaned to nothing were ever asked for
@@ -19,15 +21,18 @@ public class GiftTests : IDisposable
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
 		probe.Stop();
-		server = GiftServer.Start(codes, port);
+		server = GiftServer.Start(codes, port, certificate);
 		Environment.SetEnvironmentVariable("WITCH_HOSTS", "gifts.example=127.0.0.1:" + port);
+		Environment.SetEnvironmentVariable("WITCH_TRUST", certificate);
 	}
 	
 	public void Dispose()
 	{
-		server.Close();
+		server.DisposeAsync().AsTask().Wait();
 		Environment.SetEnvironmentVariable("WITCH_HOSTS", null);
+		Environment.SetEnvironmentVariable("WITCH_TRUST", null);
 		File.Delete(codes);
+		File.Delete(certificate);
 	}
 	
 	static Game Store()
@@ -83,7 +88,7 @@ public class GiftTests : IDisposable
 	}
 	
 	[Fact]
-	public void RedeemedUnknownAndEmptyCodesAndADownServerAreRefused()
+	public async System.Threading.Tasks.Task RedeemedUnknownAndEmptyCodesAndADownServerAreRefused()
 	{
 		using Game game = Store();
 		
@@ -97,7 +102,7 @@ public class GiftTests : IDisposable
 		Assert.Equal(Language.Get("GIFT_INVALID"), Redeem(game, "NOSUCHITEM"));
 		Assert.Equal(Language.Get("GIFT_INVALID"), Redeem(game, "- ! ?"));
 		Assert.Equal("500", Game.Text("Store/goldLabel"));
-		server.Stop();
+		await server.StopAsync();
 		Assert.Equal(Language.Get("GIFT_INVALID"), Redeem(game, "MOONCAT"));
 		game.Play("click 3");
 		Assert.NotNull(Game.Object("PurchaseSlot1/Buttons"));

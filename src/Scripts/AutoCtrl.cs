@@ -24,8 +24,10 @@ public class AutoCtrl
 	// the activity's billing answers by sending purchaseAndroidIAPSucceededEvent to the store
 	static void Pay(StoreInfo.CurrencyItem item)
 	{
-		AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-		AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-		jo.Call("Pay", item.androidInAppID);
+		using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+		using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
+		{
+			jo.Call("Pay", item.androidInAppID);
+		}
 	}
 }

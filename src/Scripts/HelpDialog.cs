@@ -50,7 +50,7 @@ public class HelpDialog : MonoBehaviour {
 		if (headerSequence.Length > 0) {
 			goHeading.GetComponent<UISprite>().spriteName = headerSequence[0];
 			goImage.GetComponent<UISprite>().spriteName = imageSequence[0];
-			goBodyText.GetComponent<UILabel>().key = Language.Get(textSequence[0]);
+			goBodyText.GetComponent<UILabel>().key = textSequence[0];
 			goHeading.GetComponent<UISprite>().MakePixelPerfect();
 			goImage.GetComponent<UISprite>().MakePixelPerfect();
 		}

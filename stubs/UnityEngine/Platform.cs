@@ -1,9 +1,13 @@
 // Stand-in for the Unity engine (not Unity's code): on-screen keyboard, Android bridge (with a stand-in billing), WWW and GUI.
-// WWW host mapping, as a hosts file would do: WITCH_HOSTS="host=address[:port],..." sends requests for a listed host to that address (same path and query).
+// WWW host mapping, as a hosts file would do: WITCH_HOSTS="host=address[:port],..." connects requests for a listed host to that address
+// (same URL, so HTTPS still checks the host's certificate); WITCH_TRUST names a PEM file whose certificates
+// are then the trusted roots in place of the system's (for a server stand-in on this machine).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 
 namespace UnityEngine
 {
@@ -22,9 +26,13 @@ namespace UnityEngine
 		}
 	}
 
-	public class AndroidJavaObject
+	public class AndroidJavaObject : IDisposable
 	{
 		public static bool billingPaysForTests;
+
+		public void Dispose()
+		{
+		}
 
 		public T GetStatic<T>(string fieldName) => (T)(object)new AndroidJavaObject();
 
@@ -62,7 +70,8 @@ namespace UnityEngine
 			this.url = url;
 			try
 			{
-				var uri = new UriBuilder(url);
+				var uri = new Uri(url);
+				var handler = new SocketsHttpHandler();
 				foreach (var entry in (Environment.GetEnvironmentVariable("WITCH_HOSTS") ?? "").Split(','))
 				{
 					var pair = entry.Split('=');
@@ -70,15 +79,25 @@ namespace UnityEngine
 					{
 						var address = pair[1].Trim();
 						int colon = address.LastIndexOf(':');
-						uri.Host = colon < 0 ? address : address.Substring(0, colon);
-						if (colon >= 0)
+						string host = colon < 0 ? address : address.Substring(0, colon);
+						int port = colon < 0 ? uri.Port : int.Parse(address.Substring(colon + 1));
+						handler.ConnectCallback = async (context, token) =>
 						{
-							uri.Port = int.Parse(address.Substring(colon + 1));
-						}
+							var socket = new Socket(SocketType.Stream, ProtocolType.Tcp);
+							await socket.ConnectAsync(host, port, token);
+							return new NetworkStream(socket, true);
+						};
 					}
 				}
-				using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
-				using var response = client.Send(new HttpRequestMessage(HttpMethod.Get, uri.Uri));
+				string trust = Environment.GetEnvironmentVariable("WITCH_TRUST");
+				if (!string.IsNullOrEmpty(trust))
+				{
+					var policy = new X509ChainPolicy { TrustMode = X509ChainTrustMode.CustomRootTrust };
+					policy.CustomTrustStore.ImportFromPemFile(trust);
+					handler.SslOptions.CertificateChainPolicy = policy;
+				}
+				using var client = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(5) };
+				using var response = client.Send(new HttpRequestMessage(HttpMethod.Get, uri));
 				if (response.IsSuccessStatusCode)
 				{
 					text = new StreamReader(response.Content.ReadAsStream()).ReadToEnd();

@@ -38,7 +38,8 @@ public class RotatableGUITexture : MonoBehaviour {
 	}
 	
 	void OnDrawGizmos() {
-		OnGUI();
+		if (texture)
+			UpdateSettings();
 	}
 
 	void OnGUI() {

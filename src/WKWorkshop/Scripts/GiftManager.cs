@@ -15,7 +15,7 @@ public class GiftManager : MonoBehaviour {
 	public static event System.Action< string, bool > giftFailed;
 	
 	private string secretKey = "YOUR_SECRET_KEY"; // Edit this value and make sure it's the same as the one stored on the server
-	private string urlToGiftDB   = "http://gifts.example/promo/gift.php";
+	private string urlToGiftDB   = "https://gifts.example/promo/gift.php";
 	private string giftTable     = "witchsworkshop";
 	
 	private string prefix = "SECRET_PREFIX";
@@ -84,7 +84,7 @@ public class GiftManager : MonoBehaviour {
 	
 	IEnumerator _SendQueryForGift( string requestCode ) {
 	
-		// the placeholder secret key is refused by AES-128, so the query and the answer go as plain text
+		// the placeholder secret key is refused by AES-128, so the query and the answer are not encrypted here: HTTPS carries them
 		WWW www = new WWW( urlToGiftDB + "?table=" + giftTable + "&code=" + Uri.EscapeDataString( requestCode ) );
 		yield return www;
 		
@@ -108,7 +108,10 @@ public class GiftManager : MonoBehaviour {
 		string giftCode        = strings[0];
 		string itemCode        = strings[2];
 		int    quantity;
-		quantity = int.Parse(strings[3]);
+		if ( !int.TryParse( strings[3], out quantity ) ) {
+			OnGiftFailed( originalRequestCode, false );
+			return;
+		}
 		if ( quantity <= 0 )
 			quantity = 1;
 		
@@ -116,7 +119,7 @@ public class GiftManager : MonoBehaviour {
 	}
 
 	public void DisplayInput( string defaultCode ) {
-		keyboard = TouchScreenKeyboard.Open( inputCode, TouchScreenKeyboardType.ASCIICapable );
+		keyboard = TouchScreenKeyboard.Open( defaultCode, TouchScreenKeyboardType.ASCIICapable );
 	}
 	
 	

@@ -652,7 +652,7 @@ public class StoreManager : MonoBehaviour
 		{
 			if( itemName.Equals( item.itemName, System.StringComparison.OrdinalIgnoreCase ))
 			{
-				PurchaseItem( item, true );
+				PurchaseItem( item, true, amount );
 				return true;
 			}
 		}
@@ -1282,7 +1282,7 @@ public class StoreManager : MonoBehaviour
 				active = GetItemActiveStatus(item);
 				
 				// If not active, deactivate first
-				if( activePet >= 0 )				
+				if( activePet > 0 )				
 				{					
 					ItemSlots[activePet - 1].GetComponent<StoreSlotHelper>().AssignActive( true, false );
 				}

@@ -73,8 +73,8 @@ public class GameOptionsManager : MonoBehaviour {
 
         bHelp = PlayerPrefsX.GetBool("helpEnabled", true, false);
         bHint = PlayerPrefsX.GetBool("hintsEnabled", true, false);
-        bEnableOpenFeint = PlayerPrefsX.GetBool("openFeintEnabled", false, false);
-        bEnableFacebook = PlayerPrefsX.GetBool("facebookEnabled", false, false);
+        bEnableOpenFeint = !_Globals.isNookBuild && PlayerPrefsX.GetBool("openFeintEnabled", false, false);
+        bEnableFacebook = !disableFacebook && PlayerPrefsX.GetBool("facebookEnabled", false, false);
         fMusic = PlayerPrefsX.GetFloat("musicVolume", maxVolume, false);
         fSFX = PlayerPrefsX.GetFloat("sfxVolume", maxVolume, false);
 
