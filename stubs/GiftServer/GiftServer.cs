@@ -12,6 +12,7 @@ using System.Security.Cryptography.X509Certificates;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 
 public class GiftServer
@@ -54,8 +55,8 @@ public class GiftServer
 	{
 		int port = args.Length > 1 ? int.Parse(args[1]) : 8765;
 		string certificateFile = args.Length > 2 ? args[2] : "gift-server.pem";
-		Start(args[0], port, certificateFile);
+		WebApplication server = Start(args[0], port, certificateFile);
 		Console.WriteLine("gift server for " + host + " on https://127.0.0.1:" + port + "/, its certificate in " + certificateFile + " (Ctrl+C stops it)");
-		System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);
+		server.WaitForShutdown();
 	}
 }
