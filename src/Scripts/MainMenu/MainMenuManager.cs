@@ -611,7 +611,7 @@ public class MainMenuManager : MonoBehaviour {
 			goCrystalFlySource = gameOverGameCrystalsFlyStory;
 			
 			// story mode level completed
-			gameOverLevelNum.text = string.Format("第"+(MapScreen.lastLevelIndex+1)+"关");
+			gameOverLevelNum.text = "第"+(MapScreen.lastLevelIndex+1)+"关";
 			
 			switch(MapScreen.lastGameStars)
 			{
@@ -930,7 +930,7 @@ public class MainMenuManager : MonoBehaviour {
 	{
 		RemapNextRetryForMapscreen();
 
-		MapScreen m = (MapScreen) goStoryMapScreen.GetComponent<MapScreen>();
+		MapScreen m = goStoryMapScreen.GetComponent<MapScreen>();
 		m.MapContentRoot.SetActiveRecursively(false);
 
 		NextLevelButton.transform.GetChild(1).gameObject.GetComponent<UILabel>().text = "回到地图";
@@ -944,7 +944,7 @@ public class MainMenuManager : MonoBehaviour {
 	{
 		RemapNextRetryForMapscreen();
 
-		MapScreen m = (MapScreen) goStoryMapScreen.GetComponent<MapScreen>();
+		MapScreen m = goStoryMapScreen.GetComponent<MapScreen>();
 		m.MapContentRoot.SetActiveRecursively(false);
 
 		ReplayLevelButton.transform.GetChild(1).gameObject.GetComponent<UILabel>().text = "回到地图";
