@@ -1249,7 +1249,7 @@ public class MainMenuManager : MonoBehaviour {
 		{
 			goStoryMapScreen.GetComponent<MapScreen>().SetActive(true);
 			
-			goStoryMapScreen.GetComponent<MapScreen>().SetPage(StoryLevelItem.selectedLevel / 12);
+			goStoryMapScreen.GetComponent<MapScreen>().SetPage(StoryLevelItem.selectedLevel / MapScreen.levelsPerPage);
 			RemapNextRetryForMapscreen();
 		}
 		else

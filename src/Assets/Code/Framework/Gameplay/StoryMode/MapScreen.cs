@@ -28,7 +28,7 @@ public class MapScreen : MonoBehaviour
 		public LevelAward award = new LevelAward();
 	}
 	
-	const int levelsPerPage = 12;
+	public const int levelsPerPage = 12;
 	const int numPages = 4;
 	
 	static LevelRequirements[] levels = MakeLevels();
