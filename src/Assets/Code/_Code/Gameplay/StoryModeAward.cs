@@ -8,8 +8,8 @@ public class StoryModeAward : MonoBehaviour
 	public UILabel title;
 	public UILabel header;
 	
-	public UnityEngine.Vector3 posOffscreen;
-	public UnityEngine.Vector3 posOnscreen;
+	public Vector3 posOffscreen;
+	public Vector3 posOnscreen;
 	
 	public StoreManager store; // this guy sets the texts based on the level you've played
 
@@ -71,8 +71,4 @@ public class StoryModeAward : MonoBehaviour
 		
 		MapScreen.Get().SetStoreBackgroundAlpha(0.35f);
  	}
-
-	public StoryModeAward()
-	{
-	}
 }

@@ -76,10 +76,6 @@ public class StoreManager : MonoBehaviour
 	
 	private bool enableInAppPurchase = false;
 	
-	public StoreManager()
-	{			
-	}
-	
 	int currCoins
 	{
 		get;set;
