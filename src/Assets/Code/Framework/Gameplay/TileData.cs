@@ -3,7 +3,7 @@ using UnityEngine;
 public class TileData : MonoBehaviour
 {
 	// the special tiles of the store's items category and the potions;
-	// the first six potions (values up to 8) count against the limit of six active potions
+	// the first six potions (up to TILE_BOMB_POTION) count against the limit of six active potions
 	public enum TileType
 	{
 		DRAGON_FIRE,

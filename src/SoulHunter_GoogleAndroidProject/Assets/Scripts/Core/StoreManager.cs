@@ -1201,7 +1201,7 @@ public class StoreManager : MonoBehaviour
 					PurchaseItem( item );
 					itemData.AssignCanActivate();
 					itemData.AssignCanPurchase( null, false );
-					if (GetNumActivePotions() < 6 || (int)item.tileType > 8) {
+					if (GetNumActivePotions() < 6 || item.tileType > TileData.TileType.TILE_BOMB_POTION) {
 						ItemActivated( nItemIndex );
 					}
 				}
@@ -1333,7 +1333,7 @@ public class StoreManager : MonoBehaviour
 					break;
 				
 				active = GetItemActiveStatus(item);
-				if (GetNumActivePotions() >= 6 && !active && (int)item.tileType <= 8) {
+				if (GetNumActivePotions() >= 6 && !active && item.tileType <= TileData.TileType.TILE_BOMB_POTION) {
 					messagePopup.Display( "你每次最多只能带6瓶药水", 6f);
 				}
 				else {
@@ -1733,7 +1733,7 @@ public class StoreManager : MonoBehaviour
 		for( int i = 0; i < storeInfo.potionsCategory.items.Length; i++ )
 		{
 			int index = (int)(storeInfo.potionsCategory.items[i].tileType);
-			if (activeTiles[index] && (int)storeInfo.potionsCategory.items[i].tileType <= 8) {
+			if (activeTiles[index] && storeInfo.potionsCategory.items[i].tileType <= TileData.TileType.TILE_BOMB_POTION) {
 				num++;
 			}
 		}
