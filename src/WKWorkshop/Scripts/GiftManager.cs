@@ -24,8 +24,7 @@ public class GiftManager : MonoBehaviour {
 	private string previousGiftCodes = ".";
 	public void SetPreviousGiftCodes( string oldCodes )
 	{
-		string str = oldCodes.ToUpper() + ".";
-		this.previousGiftCodes += str;
+		this.previousGiftCodes += oldCodes.ToUpper() + ".";
 	}
 	
 	void Start() {
@@ -98,8 +97,8 @@ public class GiftManager : MonoBehaviour {
 	
 	void ExtractGiftInfo( string data, string originalRequestCode ) {
 		
-		char[] charsToTrim = {':'};
-		string[] strings = data.Split( charsToTrim );
+		char[] separators = {':'};
+		string[] strings = data.Split( separators );
 		if ( strings.Length < 4 ) {
 			OnGiftFailed( originalRequestCode, false );
 			return;

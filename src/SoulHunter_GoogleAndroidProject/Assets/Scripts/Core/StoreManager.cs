@@ -534,8 +534,7 @@ public class StoreManager : MonoBehaviour
 		
 		if( bAddToUsed  )
 		{
-			string newCode = giftCode.ToUpper() + ".";
-			usedCodes += newCode;
+			usedCodes += giftCode.ToUpper() + ".";
 			PlayerPrefsX.SetString("RedeemCodes", usedCodes, true );
 		}
 		
